@@ -105,6 +105,11 @@ public static partial class Kurulum
         void SetPath([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string psz);
     }
 
+    /// <summary>Windows kabugunun kisayol nesnesi (CLSID_ShellLink).</summary>
+    [System.Runtime.InteropServices.ComImport]
+    [System.Runtime.InteropServices.Guid("00021401-0000-0000-C000-000000000046")]
+    private class ShellLink { }
+
     /// <summary>
     /// Same slot-order rule as above. Save is called with fRemember false, so the link object does
     /// not adopt the file as its current file.

@@ -7,6 +7,9 @@ internal static class Program
 {
     public const string Sunucu = "https://sunucu.example";
 
+    /// <summary>GALMETRO_SUNUCU ortam degiskeni verilmisse o, yoksa Sunucu (hub ve guncelleme ayni adresi okur).</summary>
+    public static string SunucuAdresi => Environment.GetEnvironmentVariable("GALMETRO_SUNUCU") is { Length: > 0 } a ? a.TrimEnd('/') : Sunucu;
+
     /// <summary>
     /// The UI and the COM shortcut objects need a single-threaded apartment.
     /// </summary>
@@ -87,7 +90,7 @@ internal static class Program
         catch { return Path.Combine(Path.GetTempPath(), "galmetro-hata.log"); }
     }
 
-    private static void Gunlukle(string satir)
+    internal static void Gunlukle(string satir)
     {
         // Logging must never throw, since it runs inside exception handlers too.
         try { File.AppendAllText(GunlukYolu(), $"{DateTime.Now:yyyy-MM-dd HH:mm:ss}  {satir}\n"); } catch { }

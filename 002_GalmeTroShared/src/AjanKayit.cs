@@ -10,5 +10,5 @@ public record AjanKayit(
     /// <summary>
     /// With no arguments, IstenenId is null and every other field is empty.
     /// </summary>
-    public AjanKayit() : this(null) { }
+    public AjanKayit() : this((string?)null) { }
 }
