@@ -105,9 +105,13 @@ public sealed class Baglanti : IAsyncDisposable
         _akis = ayar;
         if (_akisIptal is null)
         {
-            _akisIptal = new CancellationTokenSource();
-            var iptal = _akisIptal.Token;
-            _ = Kayitli("akış", () => Akis(oturum, iptal));
+            // Dongu hatayla biterse sonraki AkisAyar onu yeniden baslatabilir.
+            var iptal = _akisIptal = new CancellationTokenSource();
+            _ = Kayitli("akış", async () =>
+            {
+                try { await Akis(oturum, iptal.Token); }
+                finally { if (_akisIptal == iptal) _akisIptal = null; }
+            });
         }
         return Task.CompletedTask;
     }
