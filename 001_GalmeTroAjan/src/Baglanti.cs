@@ -80,8 +80,7 @@ public sealed class Baglanti : IAsyncDisposable
         if (!kabul) return;
         OturumuKapat();
         Oturum = istek.Oturum;
-        _kim = (string.IsNullOrWhiteSpace(istek.TeknisyenAd) ? "Destek teknisyeni" : istek.TeknisyenAd)
-               + (string.IsNullOrWhiteSpace(istek.Sahip) ? "" : $" ({istek.Sahip})");
+        _kim = OnayPenceresi.Kim(istek);
         Degisti?.Invoke();
         _ = Kayitli("pano", () => PanoIzle(istek.Oturum));
         using var ekran = new EkranYakala();

@@ -35,13 +35,9 @@ public class OnayPenceresi : Window
             FontSize = 18, FontWeight = Avalonia.Media.FontWeight.SemiBold, Foreground = koyu,
             TextWrapping = Avalonia.Media.TextWrapping.Wrap
         });
-        // A blank technician name or owner falls back to a generic label or is left out, so the
-        // sentence never shows empty parentheses.
-        var kim = string.IsNullOrWhiteSpace(istek.TeknisyenAd) ? "Destek teknisyeni" : istek.TeknisyenAd;
-        var sahip = string.IsNullOrWhiteSpace(istek.Sahip) ? "" : $" ({istek.Sahip})";
         panel.Children.Add(new TextBlock
         {
-            Text = $"{kim}{sahip} ekranınızı görmek ve yardım etmek için izin istiyor.",
+            Text = $"{Kim(istek)} ekranınızı görmek ve yardım etmek için izin istiyor.",
             FontSize = 14, Foreground = koyu, TextWrapping = Avalonia.Media.TextWrapping.Wrap
         });
         panel.Children.Add(new TextBlock
@@ -77,6 +73,16 @@ public class OnayPenceresi : Window
             _kabul.Content = $"Kabul et ({_kalan})";
         };
         _sayac.Start();
+    }
+
+    /// <summary>Teknisyen ve varsa sahibi; ana pencere de oturumdaki kisiyi boyle gosterir.</summary>
+    internal static string Kim(OnayIstek istek)
+    {
+        // A blank technician name or owner falls back to a generic label or is left out, so the
+        // sentence never shows empty parentheses.
+        var kim = string.IsNullOrWhiteSpace(istek.TeknisyenAd) ? "Destek teknisyeni" : istek.TeknisyenAd;
+        var sahip = string.IsNullOrWhiteSpace(istek.Sahip) ? "" : $" ({istek.Sahip})";
+        return kim + sahip;
     }
 
     /// <summary>
