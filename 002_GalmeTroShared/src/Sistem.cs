@@ -98,7 +98,7 @@ public static class Sistem
             p.Kill(true);
             // This note goes through the same limit, so it is dropped when output is already full.
             ekle($"\n[Süre sınırı ({sure.TotalSeconds:0} sn) aşıldı, işlem durduruldu.]");
-            return (-1, cikti.ToString());
+            lock (kilit) return (-1, cikti.ToString());
         }
         // Asenkron okuyucuların da bitmesini bekler.
         p.WaitForExit();

@@ -32,6 +32,12 @@ public class PaylasilanTestleri
         var (sureKod, sureCikti) = await Sistem.CalistirAsync("sleep", ["10"], TimeSpan.FromMilliseconds(300));
         Assert.Equal(-1, sureKod);
         Assert.Contains("Süre sınırı", sureCikti);
+        // A detached writer keeps the output coming after the limit; reading it must not race the readers.
+        for (var i = 0; i < 8; i++)
+        {
+            var (_, akan) = await Sistem.CalistirAsync("sh", ["-c", "(yes 2>/dev/null | head -c 10000000 &); sleep 10"], TimeSpan.FromMilliseconds(300), azamiKarakter: int.MaxValue);
+            Assert.All(akan.Split('\n'), x => Assert.True(x is "y" or "" || x.StartsWith("[Süre")));
+        }
 
         var (_, uzun) = await Sistem.CalistirAsync("seq", ["1", "1000"], TimeSpan.FromSeconds(10), azamiKarakter: 50);
         Assert.EndsWith("[Çıktı kısaltıldı.]", uzun);
