@@ -49,9 +49,9 @@ internal static class Program
             // teşhis: ekranı tek kare olarak diske yazıp çıkar (ajan kur doğrulaması)
             if (args.Length > 0 && args[0] == "yakala-testi")
             {
-                using var ek = new EkranYakala();
-                var bilgi = ek.Bilgi();
-                var parcalar = ek.DegisenParcalar(60, 1600);
+                using var ekran = new EkranYakala();
+                var bilgi = ekran.Bilgi();
+                var parcalar = ekran.DegisenParcalar(60, 1600);
                 var cikti = Path.Combine(Path.GetTempPath(), "galmetro-yakala");
                 Directory.CreateDirectory(cikti);
                 // With no full frame, no file is written and the size is reported as 0.
