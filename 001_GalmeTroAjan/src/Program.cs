@@ -78,7 +78,7 @@ internal static class Program
         .With(new Win32PlatformOptions { RenderingMode = new[] { Win32RenderingMode.Software } });
 
     // Hata mesaji kutusu (user32 P/Invoke) — sessiz cikis yerine fotograf alinabilir.
-    [System.Runtime.InteropServices.DllImport("User32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+    [DllImport("User32.dll", CharSet = CharSet.Unicode)]
     private static extern int MessageBoxW(IntPtr hWnd, string text, string caption, uint type);
 
     /// <summary>

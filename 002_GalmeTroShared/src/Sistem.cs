@@ -110,8 +110,8 @@ public static class Sistem
     }
 
     public static string IsletimSistemi() =>
-        System.Runtime.InteropServices.RuntimeInformation.OSDescription + " (" +
-        System.Runtime.InteropServices.RuntimeInformation.OSArchitecture + ")";
+        RuntimeInformation.OSDescription + " (" +
+        RuntimeInformation.OSArchitecture + ")";
 
     /// <summary>Ajan yönetici hakkıyla mı çalışıyor.</summary>
     public static bool YoneticiMi()
